@@ -26,7 +26,6 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using AddinExpress.AddIns.XLShowEntireRow.Forms.Messages;
 using DevExpress.LookAndFeel;
 using Timer = System.Timers.Timer;
 using Font = System.Drawing.Font;
@@ -686,7 +685,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
         #region Skins
 
         private void ApplyDefaultSkinStyle() {
-            if(DevExpress.LookAndFeel.UserLookAndFeel.Default.SkinName == "Ablebits_MetroXL") {
+            if(DevExpress.LookAndFeel.UserLookAndFeel.Default.SkinName == "Ixnenex_MetroXL") {
                 ApplyMetroSkinStyle();
             }
             pnlWarning.BackColor = Color.FromArgb(247, 234, 162);
