@@ -298,8 +298,8 @@ namespace Microsoft.Office.Interop.Excel {
             using (var form = new Form { Text = "Insert Hyperlink", ClientSize = new System.Drawing.Size(360, 56), StartPosition = FormStartPosition.CenterScreen }) {
                 var address = new TextBox { Dock = DockStyle.Top, Text = cell.HasHyperlink ? cell.GetHyperlink().ExternalAddress?.ToString() ?? cell.GetHyperlink().InternalAddress : "" };
                 var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
-                form.Controls.Add(ok);
                 form.Controls.Add(address);
+                form.Controls.Add(ok);
                 form.AcceptButton = ok;
                 if (form.ShowDialog() != DialogResult.OK || address.Text.Length == 0)
                     return false;
