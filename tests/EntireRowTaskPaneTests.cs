@@ -8,6 +8,7 @@ using AddinExpress.AddIns.Common.XL;
 using AddinExpress.AddIns.XLShowEntireRow;
 using AddinExpress.AddIns.XLShowEntireRow.Common;
 using AddinExpress.AddIns.XLShowEntireRow.Forms;
+using AddinExpress.AddIns.Templates;
 using DevExpress.LookAndFeel;
 using DevExpress.Skins;
 using DevExpress.XtraBars;
@@ -48,6 +49,7 @@ public class EntireRowTaskPaneTests : IDisposable {
 
     private static EntireRowTaskPane Pane(Form excelWindow) => excelWindow.Controls.OfType<EntireRowTaskPane>().Single();
     private static T Field<T>(EntireRowTaskPane taskPane, string name) => (T)typeof(EntireRowTaskPane).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(taskPane);
+    private static TaskPaneTemplate Template(EntireRowTaskPane taskPane) => Field<TaskPaneTemplate>(taskPane, "taskPaneTemplate1");
     private TreeList Tree => Field<TreeList>(pane, "trRowData");
     private string Shown => string.Join("; ", Tree.Nodes.Select(node => node.GetValue(Tree.Columns[0]) + "=" + node.GetValue(Tree.Columns[1])));
     private string Selected => ((Range)excel.Selection).Worksheet.Name + "!" + ((Range)excel.Selection).Address;
@@ -189,22 +191,22 @@ public class EntireRowTaskPaneTests : IDisposable {
 
     [Fact]
     public void HiddenUndoWarningStaysHidden() {
-        Panel inner = Field<AddinExpress.AddIns.Templates.TaskPaneTemplate>(pane, "taskPaneTemplate1").InnerPanel;
+        Panel inner = Template(pane).InnerPanel;
         PanelControl warning = Field<PanelControl>(pane, "pnlWarning");
         Assert.Contains(warning, inner.Controls.Cast<Control>());
         Field<CheckEdit>(pane, "cbHideWarningNextTime").Checked = true;
         Assert.DoesNotContain(warning, inner.Controls.Cast<Control>());
-        ExcelWindow second = Start(excel);
-        Assert.DoesNotContain(Field<PanelControl>(Pane(second), "pnlWarning"), Field<AddinExpress.AddIns.Templates.TaskPaneTemplate>(Pane(second), "taskPaneTemplate1").InnerPanel.Controls.Cast<Control>());
-        second.Dispose();
+        using (ExcelWindow second = Start(excel))
+            Assert.DoesNotContain(Field<PanelControl>(Pane(second), "pnlWarning"), Template(Pane(second)).InnerPanel.Controls.Cast<Control>());
     }
 
     [Fact]
     public void HelpIsOfferedOnlyBesideAHelpFile() {
-        Assert.Equal(BarItemVisibility.Never, Field<AddinExpress.AddIns.Templates.TaskPaneTemplate>(pane, "taskPaneTemplate1").ShowHelpButton);
+        Assert.Equal(BarItemVisibility.Never, Template(pane).ShowHelpButton);
         File.WriteAllText(Consts.ProductHelpFilePath, "");
         try {
-            Assert.Equal(BarItemVisibility.Always, Field<AddinExpress.AddIns.Templates.TaskPaneTemplate>(Pane(Start(excel)), "taskPaneTemplate1").ShowHelpButton);
+            using (ExcelWindow withHelp = Start(excel))
+                Assert.Equal(BarItemVisibility.Always, Template(Pane(withHelp)).ShowHelpButton);
         } finally {
             File.Delete(Consts.ProductHelpFilePath);
         }
