@@ -137,6 +137,7 @@ namespace Microsoft.Office.Interop.Excel {
         }
 
         internal IXLCell Cell => Worksheet.sheet.Cell(top, left);
+        private IXLRange XLCells => Worksheet.sheet.Range(top, left, bottom, right);
         public Worksheet Worksheet { get; }
         public int Row => top;
         public int Column => left;
@@ -145,8 +146,8 @@ namespace Microsoft.Office.Interop.Excel {
         public Range Rows => new Range(Worksheet, top, left, bottom, right, true);
         public Range Columns => new Range(Worksheet, top, left, top, right);
         public Range EntireRow => new Range(Worksheet, top, 1, bottom, XLHelper.MaxColumnNumber);
-        public string Address => Count == 1 ? Cell.Address.ToStringFixed() : Worksheet.sheet.Range(top, left, bottom, right).RangeAddress.ToStringFixed();
-        public Hyperlinks Hyperlinks => new Hyperlinks(Worksheet.sheet.Range(top, left, bottom, right).CellsUsed(c => c.HasHyperlink).Select(c => new Hyperlink { range = Worksheet.RangeOf(c.AsRange()) }));
+        public string Address => Count == 1 ? Cell.Address.ToStringFixed() : XLCells.RangeAddress.ToStringFixed();
+        public Hyperlinks Hyperlinks => new Hyperlinks(XLCells.CellsUsed(c => c.HasHyperlink).Select(c => new Hyperlink { range = Worksheet.RangeOf(c.AsRange()) }));
 
         // [row, column] is a cell; [row] of Rows is a row.
         public object this[object RowIndex, object ColumnIndex = null] {
