@@ -141,12 +141,13 @@ namespace Microsoft.Office.Interop.Excel {
         public Worksheet Worksheet { get; }
         public int Row => top;
         public int Column => left;
-        public int Count => rows ? bottom - top + 1 : (bottom - top + 1) * (right - left + 1);
+        public int Count => checked((int)(long)CountLarge);
+        public object CountLarge => rows ? bottom - top + 1 : (long)(bottom - top + 1) * (right - left + 1);
         public Range Cells => new Range(Worksheet, top, left, bottom, right);
         public Range Rows => new Range(Worksheet, top, left, bottom, right, true);
         public Range Columns => new Range(Worksheet, top, left, top, right);
         public Range EntireRow => new Range(Worksheet, top, 1, bottom, XLHelper.MaxColumnNumber);
-        public string Address => Count == 1 ? Cell.Address.ToStringFixed() : XLCells.RangeAddress.ToStringFixed();
+        public string Address => (long)CountLarge == 1 ? Cell.Address.ToStringFixed() : XLCells.RangeAddress.ToStringFixed();
         public Hyperlinks Hyperlinks => new Hyperlinks(XLCells.CellsUsed(c => c.HasHyperlink).Select(c => new Hyperlink { range = Worksheet.RangeOf(c.AsRange()) }));
 
         // [row, column] is a cell; [row] of Rows is a row.

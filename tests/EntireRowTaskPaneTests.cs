@@ -97,6 +97,7 @@ public class EntireRowTaskPaneTests : IDisposable {
     public void ClearsTheListWhenThereIsNoRowToShow() {
         foreach (System.Action nothingToShow in new System.Action[] {
             () => Select("A2:B3"),
+            () => Select("A1:XFD1048576"),
             () => Select("H14"),
             () => Select("A6"),
             () => { excel.get_Range("Sheet2!A1").Worksheet.Select(false); Select("B3"); } }) {
@@ -162,6 +163,8 @@ public class EntireRowTaskPaneTests : IDisposable {
     public void EditorShowsTheCellAsTyped() {
         Assert.Equal("=B2*2", Editing("B3", 1));
         Assert.Equal("50%", Editing("C3", 2));
+        excel.get_Range("C4").Value = 0.125;
+        Assert.Equal("12.5%", Editing("C4", 2));
         Assert.Equal("12:30:00", Editing("D11", 3));
         Assert.Equal("05/01/1990", Editing("D9", 3));
         Assert.Equal("TRUE", Editing("E9", 4));

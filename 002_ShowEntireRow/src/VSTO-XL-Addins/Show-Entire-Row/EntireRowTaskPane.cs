@@ -147,7 +147,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
                         DateTime time = DateTime.ParseExact((string)adxExcelUtils.InvokeMethod(adxExcelUtils.Application.WorksheetFunction, "Text", dbl, "hh:mm:ss"), "HH:mm:ss", CultureInfo.InvariantCulture.DateTimeFormat, DateTimeStyles.NoCurrentDateDefault);
                         strValue = time.ToString("T", UICulture.DateTimeFormat);
                     } else {
-                        string format = cellFormat.Contains("%") ? "0%" : "G";
+                        string format = cellFormat.Contains("%") ? "0.##############%" : "G";
                         strValue = dbl.ToString(format, UICulture.NumberFormat);
                     }
                 } else if (value is DateTime) {
@@ -620,6 +620,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
                 if (hitInfo.HitInfoType == HitInfoType.Cell) {
                     if (hitInfo.Column == colValueColumn && GetNodeCellInfo(hitInfo.Node).HasHyperlink) {
                         System.Timers.Timer timer = new System.Timers.Timer(300);
+                        timer.SynchronizingObject = this;
                         timer.Elapsed += HyperLinkClick_TimerElapsed;
                         timer.Start();
                         return;

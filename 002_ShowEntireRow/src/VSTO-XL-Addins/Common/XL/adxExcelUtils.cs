@@ -52,7 +52,7 @@ namespace AddinExpress.AddIns.Common.XL {
     #region Ranges, tables, sheets
     public class adxRangeUtils : adxExcelUtils {
         public static bool IsSingleCellRange(Range range) {
-            return range.Count == 1;
+            return Convert.ToInt64(range.CountLarge) == 1;
         }
 
         public static bool SameRange(Range range1, Range range2) {
