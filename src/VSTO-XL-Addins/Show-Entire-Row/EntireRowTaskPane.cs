@@ -244,8 +244,8 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
             taskPaneTemplate1.InnerPanel.Controls.Remove(pnlWarning);
         }
         private void HideAllWarningPanels() {            
-            foreach(object var in Item.TaskPaneInstances) {
-                EntireRowTaskPane tp = var as EntireRowTaskPane;
+            foreach(object taskPaneInstance in Item.TaskPaneInstances) {
+                EntireRowTaskPane tp = taskPaneInstance as EntireRowTaskPane;
                 tp.HideWarningPanel();
             }
         }
@@ -663,7 +663,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
         #endregion
 
         #region RowFocus custom paint
-        private static void DrawRowFocusRecatngle(TreeList treeList, CustomDrawNodeCellEventArgs e) {
+        private static void DrawRowFocusRectangle(TreeList treeList, CustomDrawNodeCellEventArgs e) {
             Graphics g =  e.Graphics;
             Rectangle bounds = e.Bounds;
             treeList.Painter.DefaultPaintHelper.DrawNodeCell(e);
@@ -678,7 +678,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
         private void trRowData_CustomDrawNodeCell(object sender, CustomDrawNodeCellEventArgs e) {
             TreeList tr =  (sender as TreeList);
             if (e.Node.Focused && tr.Focused) {
-                DrawRowFocusRecatngle(tr, e);
+                DrawRowFocusRectangle(tr, e);
                 e.Handled = true;
             }
         }
