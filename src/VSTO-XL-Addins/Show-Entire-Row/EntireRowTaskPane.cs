@@ -120,8 +120,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
             private string FormulaLocal {
                 get {
                     string FlProp = adxExcelUtils.Application.ReferenceStyle == XlReferenceStyle.xlA1 ? "FormulaLocal" : "FormulaR1C1Local";
-                    string res =  (string)adxRangeUtils.GetProperty(CellRange, FlProp);
-                    return res;
+                    return (string)adxRangeUtils.GetProperty(CellRange, FlProp);
                 }
                 set {
                     string FlProp = adxExcelUtils.Application.ReferenceStyle == XlReferenceStyle.xlA1 ? "FormulaLocal" : "FormulaR1C1Local";
@@ -619,7 +618,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
             if (e.Button == MouseButtons.Left ) {
                 if (hitInfo.HitInfoType == HitInfoType.Cell) {
                     if (hitInfo.Column == colValueColumn && GetNodeCellInfo(hitInfo.Node).HasHyperlink) {
-                        System.Timers.Timer timer = new System.Timers.Timer(300);
+                        Timer timer = new Timer(300);
                         timer.SynchronizingObject = this;
                         timer.Elapsed += HyperLinkClick_TimerElapsed;
                         timer.Start();
@@ -638,7 +637,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
         }
 
         private void HyperLinkClick_TimerElapsed(object sender, ElapsedEventArgs e) {
-            (sender as System.Timers.Timer).Stop();
+            (sender as Timer).Stop();
             if (canOpenHyperlink) {
                 CellInfo cellInfo = GetNodeCellInfo(trRowData.FocusedNode);
                 cellInfo.OpenHyperlink();
@@ -749,18 +748,17 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
         private string GenerateSupportMail() {
             string productName = "Show Entire Row for Microsoft Excel";
             string suiteName = adxUtils.SuiteName.Length > 0 ? String.Format("{0} ({1})", productName, adxUtils.SuiteName) : productName;
-            string supportEmail = string.Empty;
             string format = "mailto:{0}?subject={1}&body={2}";
             string receiver = "support@vendor.example";
             string subject = Uri.EscapeUriString(String.Format("{0} version {1}/{2}",
-                (suiteName),
-                (Consts.ProductVersion.ToString() ?? ""),
-                (adxExcelUtils.Application.ProductVersion)));
+                suiteName,
+                Consts.ProductVersion.ToString() ?? "",
+                adxExcelUtils.Application.ProductVersion));
             string body = Uri.EscapeUriString(String.Format("{0} ({1})\n{2}{3} ({4}) {5}, {6}Locale - {7}\n{8}, User locale - {9}",
                 suiteName,
                 Consts.ProductVersion.ToString() ?? "",
                 adxExcelUtils.Application.ProductName,
-                (adxExcelUtils.Application.Is64bit) ? " 64-bit" : string.Empty,
+                adxExcelUtils.Application.Is64bit ? " 64-bit" : string.Empty,
                 adxExcelUtils.Application.ProductVersion,
                 adxExcelUtils.Application.ProductServicePack,
                 adxExcelUtils.Application.excelApp
@@ -772,8 +770,7 @@ namespace AddinExpress.AddIns.XLShowEntireRow.Forms {
                 Environment.OSVersion.VersionString,
                 new CultureInfo(WinAPI.GetUserDefaultLCID()).EnglishName));
 
-            supportEmail = String.Format(format, receiver, subject, body);
-            return supportEmail;
+            return String.Format(format, receiver, subject, body);
         }
 
         private void OnPostMessageReceived(object sender, ADXPostMessageReceivedEventArgs e) {
